@@ -1,0 +1,35 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using DG.Tweening;
+using MEC;
+
+public class FreeBoxButton : MonoBehaviour
+{
+    public bool freeBox = true;
+    private Tween shopNotAnim;
+    // Start is called before the first frame update
+    void Start()
+    {
+        if(freeBox)
+            Timing.RunCoroutine(HyperBtnAnim());
+    }
+
+    public void StopTween()
+    {
+        shopNotAnim.Kill();
+    }
+
+    IEnumerator<float> HyperBtnAnim()
+    {
+        do
+        {
+            yield return Timing.WaitForSeconds(2.5f);
+            foreach (DOTweenAnimation dot in GetComponents<DOTweenAnimation>())
+            {
+                dot.DORestartAllById("FreeBox");
+            }
+        }
+        while (true);
+    }
+}

@@ -1,0 +1,43 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using DG.Tweening;
+using MEC;
+
+public class showHyperModeBUtton : MonoBehaviour
+{
+    public GameObject target;
+    public bool hyperMode = false;
+    public bool showHyper = true;
+    public float checkTime = 30;
+    // Start is called before the first frame update
+    void Start()
+    {
+        if (hyperMode)
+            Timing.RunCoroutine(HyperBtnAnim());
+
+        StartCoroutine(ShowHyperModeButton(checkTime));
+    }
+
+    IEnumerator<float> HyperBtnAnim()
+    {
+        do
+        {
+            yield return Timing.WaitForSeconds(2.5f);
+            foreach (DOTweenAnimation dot in target.GetComponents<DOTweenAnimation>())
+            {
+                dot.DORestartAllById("HyperAnimate");
+            }
+        }
+        while (true);
+    }
+
+    IEnumerator ShowHyperModeButton(float waitTime) {
+
+        while (showHyper) {
+            yield return new WaitForSeconds(waitTime);
+            target.SetActive(true);
+            break;
+        }
+    }
+}
