@@ -4,16 +4,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Alrenix.CarMerger;
 using Alrenix.ComboPool.Ads;
-using ConfigurableDailyChallenge;
 using DailyChallenges;
 using DG.Tweening;
 using GameAnalyticsSDK;
-using Helpers;
 using MEC;
-using Sirenix.OdinInspector;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -587,7 +583,7 @@ public class GameController : MonoBehaviour
     /// </summary>
     private void UpdateHypermodeIndicator()
     {
-        if (notificationReason == LevelSetting.NotificationReason.Hypermode)
+        if (notificationReason == LevelSetting.NotificationReason.HypermodeFinished)
         {
             if (hypermodeIndicatorTimer > 0)
             {
@@ -986,6 +982,7 @@ public class GameController : MonoBehaviour
         {
             highestCarLevelUnlock = _carLevel;
         }
+        LevelManager.Instance.UpdateUnlockRequirements();
     }
 
     public bool CheckCarUnlocked(int _id)

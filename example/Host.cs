@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Alrenix.ComboPool.Ads;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// The host's part that Unity and the phone would do: starts the boot scene, delivers the player's
+/// touches and the app's background/foreground/quit events, and reads the screen back.
+/// </summary>
+public class Host
+{
+    public bool Quit;
+
+    public Host(string _dataDir, int _lang)
+    {
+        Engine.Reset();
+        Directory.CreateDirectory(_dataDir);
+        Application.persistentDataPath = Path.GetFullPath(_dataDir);
+        Scenes.Register(_lang);
+        SceneManager.LoadScene(0);
+        Engine.Run(0.5f);
+    }
+
+    public string Do(string _line)
+    {
+        string[] w = _line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        string error = null;
+        switch (w[0])
+        {
+            case "click":
+                Button button = Buttons().FirstOrDefault(b => b.name == w[1]);
+                if (button == null) error = "no button " + w[1];
+                else
+                {
+                    button.onClick.Invoke();
+                    Engine.Step();
+                }
+                break;
+            case "drag":
+                error = Drag(int.Parse(w[1]), w[2]);
+                break;
+            case "tap":
+                Car car = CarIn(int.Parse(w[1]));
+                if (car == null) error = "no car in spot " + w[1];
+                else
+                {
+                    Engine.SendMessage(car.gameObject, "OnMouseDown");
+                    Engine.Step();
+                    Engine.SendMessage(car.gameObject, "OnMouseUp");
+                    Engine.Step();
+                }
+                break;
+            case "wait":
+                Engine.Run(float.Parse(w[1], CultureInfo.InvariantCulture));
+                break;
+            case "pause":
+                Pause(true);
+                break;
+            case "resume":
+                Pause(false);
+                break;
+            case "away":
+                Pause(true);
+                UnbiasedTime.Offset += TimeSpan.FromMinutes(double.Parse(w[1], CultureInfo.InvariantCulture));
+                Pause(false);
+                break;
+            case "ads":
+                Ad.AdsLoaded = w[1] == "on";
+                break;
+            case "quit":
+                Pause(true);
+                Engine.Quit();
+                Quit = true;
+                return "bye";
+            default:
+                error = "unknown command " + w[0];
+                break;
+        }
+
+        return (error != null ? "! " + error + "\n" : string.Empty) + Screen();
+    }
+
+    /// <summary>
+    /// Presses the car in spot _from, moves the finger over the target for a few frames, so that
+    /// the car's triggers see it, and lets go.
+    /// </summary>
+    private string Drag(int _from, string _to)
+    {
+        Car car = CarIn(_from);
+        if (car == null) return "no car in spot " + _from;
+        GameObject target = _to == "track" ? Tagged("Start") : _to == "sell" ? Tagged("SellButton")
+            : ParkingController.Instance.GetParkingSpotById(int.Parse(_to))?.gameObject;
+        if (target == null) return "no place " + _to;
+
+        Input.mousePosition = car.transform.position;
+        Engine.SendMessage(car.gameObject, "OnMouseDown");
+        Engine.Step();
+        Input.mousePosition = target.transform.position;
+        for (int i = 0; i < 4; i++)
+        {
+            Engine.SendMessage(car.gameObject, "OnMouseDrag");
+            Engine.Step();
+        }
+
+        Engine.SendMessage(car.gameObject, "OnMouseUp");
+        Engine.Step();
+        return null;
+    }
+
+    private void Pause(bool _paused)
+    {
+        if (_paused)
+        {
+            Engine.Broadcast("OnApplicationFocus", false);
+            Engine.Broadcast("OnApplicationPause", true);
+        }
+        else
+        {
+            Engine.Broadcast("OnApplicationPause", false);
+            Engine.Broadcast("OnApplicationFocus", true);
+            Engine.Step();
+        }
+    }
+
+    private static GameObject Tagged(string _tag)
+    {
+        return Engine.Objects.FirstOrDefault(o => o.activeInHierarchy && o.tag == _tag);
+    }
+
+    public static Car CarIn(int _spot)
+    {
+        ParkingSpot spot = ParkingController.Instance.GetParkingSpotById(_spot);
+        return spot != null && spot.IsTaken ? spot.CurrCar : null;
+    }
+
+    private static IEnumerable<Button> Buttons()
+    {
+        return Engine.Objects.Where(o => o.activeInHierarchy)
+            .SelectMany(o => o.GetComponents<Button>()).Where(b => b.interactable);
+    }
+
+    /// <summary>
+    /// What the player sees: the area, the shown texts, the open popups, each unlocked spot with its
+    /// car and the buttons that can be clicked.
+    /// </summary>
+    public string Screen()
+    {
+        StringBuilder s = new StringBuilder("== " + SceneManager.GetActiveScene().name + " ==\n");
+        foreach (GameObject o in Engine.Objects.Where(o => o.activeInHierarchy))
+        {
+            foreach (TextMeshProUGUI t in o.GetComponents<TextMeshProUGUI>())
+                if (t.enabled && !string.IsNullOrEmpty(t.text)) s.Append(o.name + ": " + t.text + "\n");
+        }
+
+        s.Append("popups: " + string.Join(" ", Engine.Objects.Where(o => o.activeInHierarchy && Scenes.Popups.Contains(o.name))
+            .Select(o => o.name)) + "\n");
+        s.Append("titles: " + string.Join(" ", Engine.Objects.Where(o => o.activeInHierarchy && o.name.StartsWith("Title"))
+            .Select(o => o.GetComponent<Image>().sprite?.name)) + "\n");
+        s.Append("spots:");
+        if (ParkingController.Instance != null)
+        {
+            for (int i = 0; ; i++)
+            {
+                ParkingSpot spot = ParkingController.Instance.GetParkingSpotById(i);
+                if (spot == null || !spot.gameObject.activeSelf) break;
+                Car car = CarIn(i);
+                s.Append(" " + i + ":" + (car == null ? "-" : "L" + car.CarLevel + (car.giftWrapped ? " wrapped" : string.Empty)
+                    + (car.isRacing ? " racing" : string.Empty)));
+            }
+        }
+
+        s.Append("\nbuttons: " + string.Join(" ", Buttons().Select(b => b.name)));
+        return s.ToString();
+    }
+}

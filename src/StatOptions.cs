@@ -1,0 +1,13 @@
+namespace DailyChallenges
+{
+    public enum StatOptions
+    {
+        CarBought,
+        CarMerged,
+        CarMergedOfLevel,
+        CarUnlockedOfLevel,
+        CarSpedUp,
+        CrateOpened,
+        LapDriven
+    }
+}
