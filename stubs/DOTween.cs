@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI;
 
 namespace DG.Tweening
 {
@@ -368,12 +367,6 @@ namespace DG.Tweening
             => ColorTo(r, () => r.color, c => r.color = c, s => endValue, duration);
 
         public static Tweener DOFade(this SpriteRenderer r, float endValue, float duration)
-            => ColorTo(r, () => r.color, c => r.color = c, s => new Color(s.r, s.g, s.b, endValue), duration);
-
-        public static Tweener DOColor(this Image r, Color endValue, float duration)
-            => ColorTo(r, () => r.color, c => r.color = c, s => endValue, duration);
-
-        public static Tweener DOFade(this Image r, float endValue, float duration)
             => ColorTo(r, () => r.color, c => r.color = c, s => new Color(s.r, s.g, s.b, endValue), duration);
 
         public static Tweener DOFade(this CanvasGroup g, float endValue, float duration)
