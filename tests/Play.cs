@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A player at the game started through example/'s host, each with a save folder of its own.
+/// </summary>
+public sealed class Play : IDisposable
+{
+    public readonly string Data = Path.Combine(Path.GetTempPath(), "dragon-test-" + Guid.NewGuid().ToString("N"));
+    public Host Host;
+    public string Screen;
+    private readonly int lang;
+
+    public Play(int _lang = 0)
+    {
+        lang = _lang;
+        Start();
+    }
+
+    /// <summary>Starts the game anew on the same save folder, as after closing the app.</summary>
+    public void Start()
+    {
+        Host = new Host(Data, lang);
+        Screen = Host.Screen();
+    }
+
+    public string Do(params string[] _commands)
+    {
+        foreach (string command in _commands) Screen = Host.Do(command);
+        return Screen;
+    }
+
+    /// <summary>Walks the tutorial: two cars, the merge in spot 0, that car onto the track.</summary>
+    public Play PastTutorial()
+    {
+        Do("click BuyButton", "click BuyButton", "wait 1", "drag 1 0", "wait 1", "click CloseUnlock", "drag 0 track", "wait 1");
+        return this;
+    }
+
+    public void Dispose()
+    {
+        if (Directory.Exists(Data)) Directory.Delete(Data, true);
+    }
+}
