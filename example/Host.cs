@@ -171,7 +171,7 @@ public class Host
                 ParkingSpot spot = ParkingController.Instance.GetParkingSpotById(i);
                 if (spot == null || !spot.gameObject.activeSelf) break;
                 Car car = CarIn(i);
-                s.Append(" " + i + ":" + (car == null ? "-" : "L" + car.CarLevel + (car.giftWrapped ? " wrapped" : string.Empty)
+                s.Append(" " + i + ":" + (car == null ? "-" : "L" + car.CarLevel + (car.giftWrapping.enabled ? " wrapped" : string.Empty)
                     + (car.isRacing ? " racing" : string.Empty)));
             }
         }
