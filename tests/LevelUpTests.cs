@@ -1,0 +1,104 @@
+using System.Linq;
+using Alrenix.ComboPool.Ads;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class LevelUpTests
+{
+    private static int Played(string _id) => Engine.Objects.SelectMany(o => o.GetComponents<DOTweenAnimation>())
+        .Where(a => a.id == _id).Sum(a => a.timesPlayed);
+
+    [Fact]
+    public void FifthMergeRaisesTheLevelWithSpotTrackPlaceAndPopup()
+    {
+        using Play play = new Play();
+        play.PastTutorial().Do("wait 40", "click BuyButton", "click BuyButton", "wait 1", "drag 2 1", "wait 1",
+            "click BuyButton", "click BuyButton", "wait 1", "drag 3 2", "wait 1", "drag 2 1", "wait 1", "click CloseUnlock",
+            "click BuyButton", "click BuyButton", "wait 1");
+        Assert.Contains("Level: 1\n", play.Screen);
+        Assert.Contains("TrackCars: 1/3", play.Screen);
+
+        play.Do("drag 3 2", "wait 1");
+        Assert.Contains("Level: 2\n", play.Screen);
+        Assert.Contains("TrackCars: 1/4", play.Screen);
+        Assert.Contains("popups: LevelPopup", play.Screen);
+        Assert.EndsWith("3:- 4:-", play.Screen.Split('\n').Single(l => l.StartsWith("spots:")));
+
+        play.Do("click CloseLevelPopup");
+        Assert.Contains("popups: \n", play.Screen);
+        Assert.Equal(1, Engine.Objects.Single(o => o.name == "Spot4").GetComponent<DOTweenAnimation>().timesPlayed);
+        Assert.Equal(0, Ad.InterstitialsShown);
+    }
+
+    [Fact]
+    public void PopupPaysFromLevel13AndItsCloseShowsInterstitialsAfterLevel3AndHighlightsUpTo15()
+    {
+        using Play play = new Play();
+        GameController gc = GameController.Instance;
+        play.PastTutorial();
+        gc.CurrLevel = 3;
+        play.Do("click CloseLevelPopup");
+        Assert.Equal(0, Ad.InterstitialsShown);
+        gc.CurrLevel = 4;
+        play.Do("click CloseLevelPopup");
+        Assert.Equal(1, Ad.InterstitialsShown);
+
+        gc.UnlockCar(8, false);
+        gc.CurrLevel = 13;
+        Assert.Contains("RewardCoins: 16.20K", play.Do("wait 1"));
+        Assert.Contains("Coins: 16.99K", play.Screen);
+        play.Do("click CloseLevelPopup");
+        int highlights = Played("HighlightAfterLevelup");
+        gc.CurrLevel = 16;
+        play.Do("click CloseLevelPopup");
+        Assert.Equal(highlights, Played("HighlightAfterLevelup"));
+        Assert.Equal(3, Ad.InterstitialsShown);
+    }
+
+    [Fact]
+    public void NoAdsPaysOnlyThroughPayCallback()
+    {
+        using Play play = new Play();
+        play.PastTutorial().Do("click NoAdsButton");
+        Assert.Contains("doCharge noads", SwiftSDK.Logged);
+        Assert.Contains("NoAdsButton", play.Screen);
+        GameController.Instance.CurrLevel = 4;
+        play.Do("click CloseLevelPopup");
+        Assert.Equal(1, Ad.InterstitialsShown);
+
+        PayCallback.Instance.handleResult("0");
+        Assert.Contains("NoAdsButton", play.Do("wait 0.1"));
+        PayCallback.Instance.handleResult("1_productId");
+        Assert.DoesNotContain("NoAdsButton", play.Do("wait 0.1"));
+        Assert.True(GameController.Instance.IsNoAds);
+        GameController.Instance.CurrLevel = 5;
+        play.Do("click CloseLevelPopup");
+        Assert.Equal(1, Ad.InterstitialsShown);
+    }
+
+    [Fact]
+    public void TenthCountedPurchaseShowsTheUpgradePopup()
+    {
+        using Play play = new Play();
+        play.PastTutorial();
+        GameController.Instance.UnlockCar(5, false);
+        GameController.Instance.carsPurchased = 9;
+        Assert.Contains("popups: UpgradeCarPopup", play.Do("click BuyButton"));
+        Assert.Equal("iso L1", Engine.Objects.Single(o => o.name == "UpgradeCar").GetComponent<Image>().sprite.name);
+        Assert.Contains("popups: \n", play.Do("click CloseUpgrade"));
+    }
+
+    [Fact]
+    public void AdVideoCallbackHandsTrueOnlyForResult1()
+    {
+        using Play play = new Play();
+        bool? got = null;
+        AdVedioCallBack.Instance.callbackFunction = _b => got = _b;
+        AdVedioCallBack.Instance.handleResult("0");
+        Assert.Null(got);
+        AdVedioCallBack.Instance.handleResult("1");
+        Assert.True(got);
+    }
+}

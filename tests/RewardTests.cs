@@ -1,0 +1,87 @@
+using Xunit;
+
+public class RewardTests
+{
+    /// <summary>Past the tutorial (an L1 car racing from spot 0) with no coins left.</summary>
+    private static Play Broke()
+    {
+        Play play = new Play().PastTutorial();
+        GameController.Instance.CurrCurrency = 0;
+        return play;
+    }
+
+    [Fact]
+    public void ShortOfCoinsTheBuyButtonOffersAGiftCarForAnAd()
+    {
+        using Play play = Broke();
+        play.Do("ads off", "click BuyButton", "click WatchAdButton", "wait 1");
+        Assert.Contains("popups: FreeCarPopup", play.Screen);
+        Assert.Contains("spots: 0:L1 racing 1:-", play.Screen);
+
+        play.Do("click CloseFreeCar", "click CloseRateUs", "ads on", "click BuyButton", "click WatchAdButton");
+        Assert.Contains("spots: 0:L1 racing 1:L0 wrapped 2:-", play.Screen);
+        Assert.DoesNotContain("FreeCarPopup", play.Do("wait 1"));
+    }
+
+    [Fact]
+    public void AGiftOpensWhenTappedOrByItselfAndOnlyThenMoves()
+    {
+        using Play play = Broke();
+        play.Do("click BuyButton", "click WatchAdButton", "wait 1", "click CloseRateUs", "drag 1 2");
+        Assert.Contains("1:L0 wrapped 2:-", play.Screen);
+        play.Do("tap 1", "wait 1.2", "drag 1 2");
+        Assert.Contains("1:- 2:L0 3:-", play.Screen);
+
+        // Untouched, it opens 5 to 7.5 s after it came, then after 0.25 to 2 s more and its 1.125 s animation.
+        play.Do("click BuyButton", "click WatchAdButton", "wait 6");
+        Assert.Contains("1:L0 wrapped", play.Screen);
+        Assert.Contains("1:L0 2:L0", play.Do("wait 5"));
+    }
+
+    [Fact]
+    public void CratesDropEveryNinetySecondsOnceTheTutorialIsDone()
+    {
+        using Play play = new Play();
+        Assert.Contains("spots: 0:- 1:- 2:- 3:-", play.Do("wait 95"));
+        Assert.Contains("1:L0 wrapped", play.PastTutorial().Screen);
+
+        play.Do("tap 1", "wait 1.2", "drag 1 2", "wait 85");
+        Assert.Contains("1:- 2:L0 3:-", play.Screen);
+        Assert.Contains("1:L0 wrapped 2:L0", play.Do("wait 5"));
+    }
+
+    [Fact]
+    public void FromLevelThreeTheRewardButtonGivesFreeCoins()
+    {
+        using Play play = new Play().PastTutorial();
+        GameController gc = GameController.Instance;
+        Assert.DoesNotContain("RewardButton", play.Do("wait 61"));
+
+        gc.CurrLevel = 3;
+        Assert.DoesNotContain("RewardButton", play.Do("click CloseLevelPopup", "wait 59"));
+        play.Do("wait 2", "click RewardButton");
+        Assert.Contains("popups: FreeCoinPopup", play.Screen);
+        Assert.Contains("FreeCoins: 60.00K", play.Screen); // level 3 x (car level 1 + 1) x 10000
+
+        double before = (gc.CurrCurrency + gc.CurrencyToAdd).value;
+        play.Do("click CollectButton");
+        Assert.Equal(before + 60000, (gc.CurrCurrency + gc.CurrencyToAdd).value);
+        Assert.DoesNotContain("RewardButton", play.Screen);
+        Assert.Contains("popups: RateUsPrompt", play.Screen);
+    }
+
+    [Fact]
+    public void TheRateUsPromptShowsAtTheFirstAndEveryFifthFreeCarClose()
+    {
+        using Play play = Broke();
+        string shown = string.Empty;
+        for (int i = 1; i <= 6; i++)
+        {
+            play.Do("click BuyButton", "click CloseFreeCar");
+            if (play.Screen.Contains("popups: RateUsPrompt")) shown += " " + i;
+            Assert.Contains("popups: \n", play.Do("click CloseRateUs"));
+        }
+
+        Assert.Equal(" 1 6", shown);
+    }
+}
