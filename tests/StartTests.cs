@@ -20,4 +20,12 @@ public class StartTests
         Assert.Equal("bye", play.Do("quit"));
         Assert.True(File.Exists(Path.Combine(play.Data, "A1_Main.sav")));
     }
+
+    [Fact]
+    public void LanguageOptionPicksThePanelTitles()
+    {
+        using Play play = new Play(2);
+        GameController.Instance.CurrCurrency = 0;
+        Assert.Contains("titles: FreeCarPopup title (zh-Hant)", play.Do("click BuyButton"));
+    }
 }
