@@ -166,16 +166,15 @@ public class Host
         s.Append("spots:");
         if (ParkingController.Instance != null)
         {
-            for (int i = 0; ; i++)
+            for (int i = 0; i < Scenes.SpotCount && ParkingController.Instance.GetParkingSpotById(i).gameObject.activeSelf; i++)
             {
-                ParkingSpot spot = ParkingController.Instance.GetParkingSpotById(i);
-                if (spot == null || !spot.gameObject.activeSelf) break;
                 Car car = CarIn(i);
                 s.Append(" " + i + ":" + (car == null ? "-" : "L" + car.CarLevel + (car.giftWrapping.enabled ? " wrapped" : string.Empty)
                     + (car.isRacing ? " racing" : string.Empty)));
             }
         }
 
+        if (GameController.Instance != null) s.Append("\noffer: " + GameController.Instance.currentBuyDragon.sprite.name);
         s.Append("\nbuttons: " + string.Join(" ", Buttons().Select(b => b.name)));
         return s.ToString();
     }

@@ -10,6 +10,7 @@ public class ParkingTests
     {
         using Play play = new Play().PastTutorial();
         Assert.Contains("CarPrice: 114\n", play.Screen);
+        Assert.Contains("offer: buy L0", play.Screen);
 
         play.Do("click BuyButton", "wait 1");
         Assert.Contains("Coins: 678\n", play.Screen);
