@@ -66,9 +66,9 @@ public class LevelPopupController : MonoBehaviour
 		}
 		if (unlockCurrencyReward.gameObject.activeSelf)
 		{
-			// Reward is twice the shop price of the car four levels below the highest unlocked
-			// one.
-			Alrenix.CarMerger.Value currencyToGive = (Alrenix.CarMerger.Value)2.0 * GameController.Instance.GetShopCarPrice(GameController.Instance.HighestCarLevelUnlock - 4);
+			// Reward is twice the shop price of the car the buy button offers: four levels below the
+			// highest unlocked one, or level 0.
+			Alrenix.CarMerger.Value currencyToGive = (Alrenix.CarMerger.Value)2.0 * GameController.Instance.GetShopCarPrice(Mathf.Max(GameController.Instance.HighestCarLevelUnlock - 4, 0));
 			currencyValue.text = currencyToGive.ValueString;
 			GameController.Instance.CurrencyToAdd += currencyToGive;
 		}

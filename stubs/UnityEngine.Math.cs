@@ -187,6 +187,8 @@ public static class Mathf
 
     public static float Max(float a, float b) => a > b ? a : b;
 
+    public static int Max(int a, int b) => a > b ? a : b;
+
     public static float Abs(float f) => Math.Abs(f);
 
     public static int FloorToInt(float f) => (int)MathF.Floor(f);

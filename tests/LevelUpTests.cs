@@ -45,16 +45,19 @@ public class LevelUpTests
         play.Do("click CloseLevelPopup");
         Assert.Equal(1, Ad.InterstitialsShown);
 
-        gc.UnlockCar(8, false);
         gc.CurrLevel = 13;
+        Assert.Contains("RewardCoins: 228", play.Do("wait 1")); // while the buy button offers level 0
+        play.Do("click CloseLevelPopup");
+        gc.UnlockCar(8, false);
+        gc.CurrLevel = 14;
         Assert.Contains("RewardCoins: 16.20K", play.Do("wait 1"));
-        Assert.Contains("Coins: 16.99K", play.Screen);
+        Assert.Contains("Coins: 17.22K", play.Screen);
         play.Do("click CloseLevelPopup");
         int highlights = Played("HighlightAfterLevelup");
         gc.CurrLevel = 16;
         play.Do("click CloseLevelPopup");
         Assert.Equal(highlights, Played("HighlightAfterLevelup"));
-        Assert.Equal(3, Ad.InterstitialsShown);
+        Assert.Equal(4, Ad.InterstitialsShown);
     }
 
     [Fact]
