@@ -67,10 +67,10 @@ namespace Alrenix.CarMerger
             return value < 0 && text.Trim('0', '.') != string.Empty ? "-" + text : text;
         }
 
-        // Cuts off below 1 / _factor; the epsilon absorbs float error.
+        // Cuts off below 1 / _factor; the relative epsilon absorbs float error, so 344.99999 shows 345.
         private static double Truncate(double _number, double _factor)
         {
-            return Math.Floor(_number * _factor + 1e-6) / _factor;
+            return Math.Floor(_number * _factor * (1 + 1e-6)) / _factor;
         }
 
         private static string Suffix(int _power)

@@ -10,13 +10,13 @@ public class RaceTests
     {
         using Play play = new Play();
         play.PastTutorial();
-        Assert.Contains("Coins: 792", play.Screen);
+        Assert.Contains("Coins: 793", play.Screen);
         Assert.Contains("0:L1 racing 1:-", play.Screen);
         Assert.Equal("Spot0", Engine.Objects.Single(o => o.name == "Racing" && o.activeSelf).transform.parent.name);
 
         for (int i = 0; i < 30 && !play.Screen.Contains("Reward: 100"); i++) play.Do("wait 0.5");
         Assert.Contains("Reward: 100", play.Do("wait 0.5"));
-        Assert.Contains("Coins: 892", play.Screen);
+        Assert.Contains("Coins: 893", play.Screen);
         Assert.Contains("PerSecond: 10.3", play.Screen);
     }
 

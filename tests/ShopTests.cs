@@ -18,7 +18,7 @@ public class ShopTests
         play.Do("click ShopBuy1");
         Assert.Equal(before - 300, (gc.CurrCurrency + gc.CurrencyToAdd).value);
         Assert.Contains("spots: 0:L1 racing 1:L1 2:-", play.Screen);
-        Assert.Contains("ShopPrice1: 344", play.Screen); // 300 x 1.15 in floats
+        Assert.Contains("ShopPrice1: 345", play.Screen); // 300 x 1.15
 
         // 24.30K is out of reach: the free offer, and the shop closes after the free car.
         play.Do("click ShopBuy5", "click WatchAdButton", "wait 1");
