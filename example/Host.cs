@@ -16,6 +16,9 @@ using UnityEngine.UI;
 /// </summary>
 public class Host
 {
+    /// <summary>The phone's clock, kept beside the save: its lead over this machine's clock.</summary>
+    public const string ClockFile = "device-clock";
+
     public bool Quit;
 
     public Host(string _dataDir, int _lang)
@@ -23,9 +26,25 @@ public class Host
         Engine.Reset();
         Directory.CreateDirectory(_dataDir);
         Application.persistentDataPath = Path.GetFullPath(_dataDir);
+        string clock = Path.Combine(Application.persistentDataPath, ClockFile);
+        if (File.Exists(clock)) UnbiasedTime.Offset = TimeSpan.FromTicks(long.Parse(File.ReadAllText(clock)));
         Scenes.Register(_lang);
         SceneManager.LoadScene(0);
-        Engine.Run(0.5f);
+        Run(0.5f);
+    }
+
+    /// <summary>
+    /// Plays frames; the phone's clock runs with them, and is kept for the next start.
+    /// </summary>
+    private static void Run(float _seconds)
+    {
+        for (int i = (int) Math.Round(_seconds / Engine.FrameTime); i > 0; i--)
+        {
+            Engine.Step();
+            UnbiasedTime.Offset += TimeSpan.FromSeconds(Engine.FrameTime);
+        }
+
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, ClockFile), UnbiasedTime.Offset.Ticks.ToString());
     }
 
     public string Do(string _line)
@@ -40,7 +59,7 @@ public class Host
                 else
                 {
                     button.onClick.Invoke();
-                    Engine.Step();
+                    Run(Engine.FrameTime);
                 }
                 break;
             case "drag":
@@ -52,13 +71,13 @@ public class Host
                 else
                 {
                     Engine.SendMessage(car.gameObject, "OnMouseDown");
-                    Engine.Step();
+                    Run(Engine.FrameTime);
                     Engine.SendMessage(car.gameObject, "OnMouseUp");
-                    Engine.Step();
+                    Run(Engine.FrameTime);
                 }
                 break;
             case "wait":
-                Engine.Run(float.Parse(w[1], CultureInfo.InvariantCulture));
+                Run(float.Parse(w[1], CultureInfo.InvariantCulture));
                 break;
             case "pause":
                 Pause(true);
@@ -101,16 +120,16 @@ public class Host
 
         Input.mousePosition = car.transform.position;
         Engine.SendMessage(car.gameObject, "OnMouseDown");
-        Engine.Step();
+        Run(Engine.FrameTime);
         Input.mousePosition = target.transform.position;
         for (int i = 0; i < 4; i++)
         {
             Engine.SendMessage(car.gameObject, "OnMouseDrag");
-            Engine.Step();
+            Run(Engine.FrameTime);
         }
 
         Engine.SendMessage(car.gameObject, "OnMouseUp");
-        Engine.Step();
+        Run(Engine.FrameTime);
         return null;
     }
 
@@ -125,7 +144,7 @@ public class Host
         {
             Engine.Broadcast("OnApplicationPause", false);
             Engine.Broadcast("OnApplicationFocus", true);
-            Engine.Step();
+            Run(Engine.FrameTime);
         }
     }
 
@@ -160,6 +179,8 @@ public class Host
         }
 
         s.Append("popups: " + string.Join(" ", Engine.Objects.Where(o => o.activeInHierarchy && Scenes.Popups.Contains(o.name))
+            .Select(o => o.name)) + "\n");
+        s.Append("signs: " + string.Join(" ", Engine.Objects.Where(o => o.activeInHierarchy && Scenes.Signs.Contains(o.name))
             .Select(o => o.name)) + "\n");
         s.Append("titles: " + string.Join(" ", Engine.Objects.Where(o => o.activeInHierarchy && o.name.StartsWith("Title"))
             .Select(o => o.GetComponent<Image>().sprite?.name)) + "\n");

@@ -20,9 +20,11 @@ public sealed class Play : IDisposable
         Start();
     }
 
-    /// <summary>Starts the game anew on the same save folder, as after closing the app.</summary>
-    public void Start()
+    /// <summary>Starts the game anew on the same save folder, as after closing the app, _later on.</summary>
+    public void Start(TimeSpan _later = default)
     {
+        string clock = Path.Combine(Data, Host.ClockFile);
+        if (_later != TimeSpan.Zero) File.WriteAllText(clock, (long.Parse(File.ReadAllText(clock)) + _later.Ticks).ToString());
         Host = new Host(Data, lang);
         Screen = Host.Screen();
     }

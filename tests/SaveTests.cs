@@ -38,11 +38,9 @@ public class SaveTests
             Assert.InRange(Coins() - before, seconds * perSecond - 0.1, seconds * perSecond + 1);
         }
 
-        // Closed with the clock an hour back, started now: an hour away.
-        UnbiasedTime.Offset = TimeSpan.FromHours(-1);
         play.Do("quit");
         double closed = Coins();
-        play.Start();
+        play.Start(TimeSpan.FromHours(1));
         Assert.InRange(Coins() - closed, 36 * perSecond - 0.1, 36 * perSecond + 1);
 
         play.Do("wait 30", "click HypermodeButton", "away 1");
