@@ -31,11 +31,10 @@ public class Host
         Scenes.Register(_lang);
         SceneManager.LoadScene(0);
         Run(0.5f);
+        KeepClock();
     }
 
-    /// <summary>
-    /// Plays frames; the phone's clock runs with them, and is kept for the next start.
-    /// </summary>
+    /// <summary>Plays frames; the phone's clock runs with them.</summary>
     private static void Run(float _seconds)
     {
         for (int i = (int) Math.Round(_seconds / Engine.FrameTime); i > 0; i--)
@@ -43,7 +42,11 @@ public class Host
             Engine.Step();
             UnbiasedTime.Offset += TimeSpan.FromSeconds(Engine.FrameTime);
         }
+    }
 
+    /// <summary>Keeps the phone's clock for the next start.</summary>
+    private static void KeepClock()
+    {
         File.WriteAllText(Path.Combine(Application.persistentDataPath, ClockFile), UnbiasedTime.Offset.Ticks.ToString());
     }
 
@@ -97,12 +100,14 @@ public class Host
                 Pause(true);
                 Engine.Quit();
                 Quit = true;
-                return "bye";
+                break;
             default:
                 error = "unknown command " + w[0];
                 break;
         }
 
+        KeepClock();
+        if (Quit) return "bye";
         return (error != null ? "! " + error + "\n" : string.Empty) + Screen();
     }
 
