@@ -4,8 +4,6 @@ using Xunit;
 
 public class AreaTests
 {
-    private static double Coins() => (GameController.Instance.CurrCurrency + GameController.Instance.CurrencyToAdd).value;
-
     /// <summary>Past the tutorial in A1_Main with car level 14 reached, so A2_Main is unlocked.</summary>
     private static Play Unlocked()
     {
@@ -65,12 +63,12 @@ public class AreaTests
     public void ComingBackPaysTheTimeAwayAndALeftAreaShowsItsDotWhenACrateOrItsHypermodeIsDue()
     {
         using Play play = Unlocked();
-        double coins = Coins();
+        double coins = Play.Coins();
         play.Do("click A1_MainButton", "click A2_MainButton", "wait 3");
         Assert.Contains("signs: \n", play.Do("wait 260"));
         Assert.Contains("signs: A1_MainDot\n", play.Do("wait 10")); // three free spots, a crate each 1.5 minutes
         play.Do("click A1_MainButton", "wait 3");
-        Assert.InRange(Coins() - coins, 270 * 100 / 9.7, 290 * 100 / 9.7);
+        Assert.InRange(Play.Coins() - coins, 270 * 100 / 9.7, 290 * 100 / 9.7);
 
         play.Do("wait 30", "click HypermodeButton", "click A2_MainButton", "wait 3");
         Assert.Contains("signs: \n", play.Do("wait 140"));

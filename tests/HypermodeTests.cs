@@ -1,28 +1,22 @@
-using System.Linq;
-using DG.Tweening;
-using UnityEngine;
 using Xunit;
 
 public class HypermodeTests
 {
-    private static int Played(string _id) => Engine.Objects.SelectMany(o => o.GetComponents<DOTweenAnimation>())
-        .Where(a => a.id == _id).Sum(a => a.timesPlayed);
-
     [Fact]
     public void ButtonShowsAfter30SecondsAndPulsesAsTheFreeBoxDoes()
     {
         using Play play = new Play();
         Assert.DoesNotContain("HypermodeButton", play.PastTutorial().Do("wait 25"));
         Assert.Contains("HypermodeButton", play.Do("wait 2"));
-        int pulses = Played("HyperAnimate");
+        int pulses = Play.Played("HyperAnimate");
         play.Do("wait 2.5");
-        Assert.True(Played("HyperAnimate") > pulses);
+        Assert.True(Play.Played("HyperAnimate") > pulses);
 
         GameController.Instance.CurrLevel = 3;
         Assert.Contains("RewardButton", play.Do("click CloseLevelPopup", "wait 61"));
-        pulses = Played("FreeBox");
+        pulses = Play.Played("FreeBox");
         play.Do("wait 2.5");
-        Assert.True(Played("FreeBox") > pulses);
+        Assert.True(Play.Played("FreeBox") > pulses);
     }
 
     [Fact]

@@ -7,9 +7,6 @@ using Xunit;
 
 public class LevelUpTests
 {
-    private static int Played(string _id) => Engine.Objects.SelectMany(o => o.GetComponents<DOTweenAnimation>())
-        .Where(a => a.id == _id).Sum(a => a.timesPlayed);
-
     [Fact]
     public void FifthMergeRaisesTheLevelWithSpotTrackPlaceAndPopup()
     {
@@ -53,10 +50,10 @@ public class LevelUpTests
         Assert.Contains("RewardCoins: 16.20K", play.Do("wait 1"));
         Assert.Contains("Coins: 17.22K", play.Screen);
         play.Do("click CloseLevelPopup");
-        int highlights = Played("HighlightAfterLevelup");
+        int highlights = Play.Played("HighlightAfterLevelup");
         gc.CurrLevel = 16;
         play.Do("click CloseLevelPopup");
-        Assert.Equal(highlights, Played("HighlightAfterLevelup"));
+        Assert.Equal(highlights, Play.Played("HighlightAfterLevelup"));
         Assert.Equal(4, Ad.InterstitialsShown);
     }
 

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using DG.Tweening;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -41,6 +44,13 @@ public sealed class Play : IDisposable
         Do("click BuyButton", "click BuyButton", "wait 1", "drag 1 0", "wait 1", "click CloseUnlock", "drag 0 track", "wait 1");
         return this;
     }
+
+    /// <summary>The balance with what is still counting into it.</summary>
+    public static double Coins() => (GameController.Instance.CurrCurrency + GameController.Instance.CurrencyToAdd).value;
+
+    /// <summary>How often the scene's animations of that id have played.</summary>
+    public static int Played(string _id) => Engine.Objects.SelectMany(o => o.GetComponents<DOTweenAnimation>())
+        .Where(a => a.id == _id).Sum(a => a.timesPlayed);
 
     public void Dispose()
     {

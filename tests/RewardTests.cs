@@ -63,9 +63,9 @@ public class RewardTests
         Assert.Contains("popups: FreeCoinPopup", play.Screen);
         Assert.Contains("FreeCoins: 60.00K", play.Screen); // level 3 x (car level 1 + 1) x 10000
 
-        double before = (gc.CurrCurrency + gc.CurrencyToAdd).value;
+        double before = Play.Coins();
         play.Do("click CollectButton");
-        Assert.Equal(before + 60000, (gc.CurrCurrency + gc.CurrencyToAdd).value);
+        Assert.Equal(before + 60000, Play.Coins());
         Assert.DoesNotContain("RewardButton", play.Screen);
         Assert.Contains("popups: RateUsPrompt", play.Screen);
     }

@@ -4,8 +4,6 @@ using Xunit;
 
 public class SaveTests
 {
-    private static double Coins() => (GameController.Instance.CurrCurrency + GameController.Instance.CurrencyToAdd).value;
-
     [Fact]
     public void AStartAfterTheAppWasKilledInTheBackgroundRestoresTheArea()
     {
@@ -13,13 +11,13 @@ public class SaveTests
         GameController.Instance.CurrLevel = 2;
         play.Do("click CloseLevelPopup", "click BuyButton", "wait 3", "pause");
         string screen = play.Screen.Substring(play.Screen.IndexOf("PerSecond"));
-        double coins = Coins();
+        double coins = Play.Coins();
 
         play.Start();
         GameController gc = GameController.Instance;
         Assert.Contains(screen, play.Screen); // level, price, 5 spots with their cars, the racing one, 1/4 on the track, no popups
         Assert.Contains("spots: 0:L1 racing 1:L0 2:- 3:- 4:-", play.Screen);
-        Assert.InRange(Coins(), coins, coins + 1);
+        Assert.InRange(Play.Coins(), coins, coins + 1);
         Assert.Equal(1, gc.CurrExp);
         Assert.True(gc.CheckCarUnlocked(1));
         Assert.Equal(3, gc.carsBought[0]);
@@ -33,15 +31,15 @@ public class SaveTests
         const double perSecond = 100 / 9.7; // the L1 car's lap income over its lap time
         foreach ((string away, double seconds) in new[] { ("away 2", 120), ("away 60", 3600 * 0.01), ("away 600", 480 * 60 * 0.01) })
         {
-            double before = Coins();
+            double before = Play.Coins();
             play.Do(away);
-            Assert.InRange(Coins() - before, seconds * perSecond - 0.1, seconds * perSecond + 1);
+            Assert.InRange(Play.Coins() - before, seconds * perSecond - 0.1, seconds * perSecond + 1);
         }
 
         play.Do("quit");
-        double closed = Coins();
+        double closed = Play.Coins();
         play.Start(TimeSpan.FromHours(1));
-        Assert.InRange(Coins() - closed, 36 * perSecond - 0.1, 36 * perSecond + 1);
+        Assert.InRange(Play.Coins() - closed, 36 * perSecond - 0.1, 36 * perSecond + 1);
 
         play.Do("wait 30", "click HypermodeButton", "away 1");
         Assert.Contains("HypermodeTimeLeft: 1:30", play.Screen);

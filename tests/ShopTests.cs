@@ -14,9 +14,9 @@ public class ShopTests
         Assert.Contains("ShopPrice1: 300\nShopPrice5: 24.30K", play.Screen);
         Assert.Contains("ShopBuy0 ShopBuy1 ShopBuy5 CloseShop", play.Screen);
 
-        double before = (gc.CurrCurrency + gc.CurrencyToAdd).value;
+        double before = Play.Coins();
         play.Do("click ShopBuy1");
-        Assert.Equal(before - 300, (gc.CurrCurrency + gc.CurrencyToAdd).value);
+        Assert.Equal(before - 300, Play.Coins());
         Assert.Contains("spots: 0:L1 racing 1:L1 2:-", play.Screen);
         Assert.Contains("ShopPrice1: 345", play.Screen); // 300 x 1.15
 
