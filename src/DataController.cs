@@ -52,6 +52,8 @@ public class DataController : MonoBehaviour
             Restore(data);
         }
 
+        GameController.Instance.IsNoAds = PlayerPrefs.GetInt("NoAds") == 1;
+        GameController.Instance.UpdateNoadsButtonState();
         doneLoading = true;
     }
 

@@ -1585,6 +1585,8 @@ public class GameController : MonoBehaviour
     public void NoAdsPaySucced()
     {
         IsNoAds = true;
+        PlayerPrefs.SetInt("NoAds", 1);
+        PlayerPrefs.Save();
         noAdsBtn.gameObject.SetActive(false);
     }
 

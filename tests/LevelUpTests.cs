@@ -58,24 +58,34 @@ public class LevelUpTests
     }
 
     [Fact]
-    public void NoAdsPaysOnlyThroughPayCallback()
+    public void NoAdsPaysOnlyThroughPayCallbackAndStaysBoughtAfterARestartAndInTheOtherArea()
     {
         using Play play = new Play();
         play.PastTutorial().Do("click NoAdsButton");
         Assert.Contains("doCharge noads", SwiftSDK.Logged);
+        PayCallback.Instance.handleResult("0");
+        play.Do("quit");
+        play.Start();
         Assert.Contains("NoAdsButton", play.Screen);
         GameController.Instance.CurrLevel = 4;
         play.Do("click CloseLevelPopup");
         Assert.Equal(1, Ad.InterstitialsShown);
 
-        PayCallback.Instance.handleResult("0");
-        Assert.Contains("NoAdsButton", play.Do("wait 0.1"));
+        play.Do("click NoAdsButton");
         PayCallback.Instance.handleResult("1_productId");
         Assert.DoesNotContain("NoAdsButton", play.Do("wait 0.1"));
-        Assert.True(GameController.Instance.IsNoAds);
-        GameController.Instance.CurrLevel = 5;
-        play.Do("click CloseLevelPopup");
-        Assert.Equal(1, Ad.InterstitialsShown);
+        play.Do("quit");
+        play.Start();
+        GameController.Instance.UnlockCar(14, false);
+        foreach (string area in new[] { "wait 1", "click A2_MainButton" })
+        {
+            Assert.DoesNotContain("NoAdsButton", play.Do(area, "wait 3"));
+            GameController.Instance.CurrLevel = 5;
+            play.Do("click CloseLevelPopup");
+        }
+
+        Assert.StartsWith("== A2_Main ==", play.Screen);
+        Assert.Equal(0, Ad.InterstitialsShown);
     }
 
     [Fact]
