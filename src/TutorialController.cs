@@ -36,7 +36,8 @@ public class TutorialController : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        if (tutStage == TutorialStage.CarPurchase && ParkingController.Instance.GetCarCount() >= 2)
+        if (tutStage == TutorialStage.CarPurchase && (ParkingController.Instance.GetCarCount() >= 2 ||
+                                                      GameController.Instance.HighestCarLevelUnlock >= 1))
             tutStage = TutorialStage.Merge;
 
         if (tutStage == TutorialStage.Merge && GameController.Instance.HighestCarLevelUnlock >= 1)

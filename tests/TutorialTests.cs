@@ -14,6 +14,9 @@ public class TutorialTests
         play.Do("drag 1 0", "wait 1", "click CloseUnlock");
         Assert.Contains("Tutorial: Race", play.Screen);
         Assert.Contains("spots: 0:L1 1:-", play.Screen);
+        play.Do("quit");
+        play.Start();
+        Assert.Contains("Tutorial: Race", play.Screen);
 
         play.Do("drag 0 track", "wait 1");
         Assert.DoesNotContain("Tutorial:", play.Screen);
