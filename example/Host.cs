@@ -21,6 +21,9 @@ public class Host
 
     public bool Quit;
 
+    /// <summary>The app is in the background: a phone plays no frames for it.</summary>
+    private bool paused;
+
     public Host(string _dataDir, int _lang)
     {
         Engine.Reset();
@@ -80,7 +83,8 @@ public class Host
                 }
                 break;
             case "wait":
-                Run(float.Parse(w[1], CultureInfo.InvariantCulture));
+                if (paused) UnbiasedTime.Offset += TimeSpan.FromSeconds(double.Parse(w[1], CultureInfo.InvariantCulture));
+                else Run(float.Parse(w[1], CultureInfo.InvariantCulture));
                 break;
             case "pause":
                 Pause(true);
@@ -140,6 +144,7 @@ public class Host
 
     private void Pause(bool _paused)
     {
+        paused = _paused;
         if (_paused)
         {
             Engine.Broadcast("OnApplicationFocus", false);

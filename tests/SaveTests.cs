@@ -29,10 +29,11 @@ public class SaveTests
         using Play play = new Play().PastTutorial();
         play.Do("wait 3"); // the car reaches the track
         const double perSecond = 100 / 9.7; // the L1 car's lap income over its lap time
-        foreach ((string away, double seconds) in new[] { ("away 2", 120), ("away 60", 3600 * 0.01), ("away 600", 480 * 60 * 0.01) })
+        foreach ((string away, double seconds) in new[] { ("away 2", 120), ("away 60", 3600 * 0.01), ("away 600", 480 * 60 * 0.01),
+                     ("pause, wait 20, resume", 20) }) // a paused app plays no frames: only the time away pays
         {
             double before = Play.Coins();
-            play.Do(away);
+            play.Do(away.Split(", "));
             Assert.InRange(Play.Coins() - before, seconds * perSecond - 0.1, seconds * perSecond + 1);
         }
 
