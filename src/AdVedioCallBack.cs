@@ -12,12 +12,8 @@ public class AdVedioCallBack : MonoBehaviour
 
     public void handleResult(string result)
     {
-        if (result == "1")
-        {
-
-            if(callbackFunction !=null)
-                callbackFunction(true);
-        }
+        if(callbackFunction !=null)
+            callbackFunction(result == "1");
     }
 
     public Action<bool> callbackFunction;

@@ -275,7 +275,8 @@ public class Car : MonoBehaviour
     private IEnumerator<float> DetonateGiftIterator()
     {
         // The loop waits while a UI panel is open. pressedGiftBox is set before the 1.125 second
-        // wait, so a tap during that wait cannot start a second opening.
+        // wait, so a tap during that wait cannot start a second opening; a tap during the extra
+        // wait of an automatic opening opens the gift, and the automatic one stops there.
         while (!pressedGiftBox)
         {
             if (GameController.Instance.UIIsOpen == false)
@@ -286,6 +287,7 @@ public class Car : MonoBehaviour
                 if(detonateFromClick == false)
                 {
                     yield return Timing.WaitForSeconds(Random.Range(0.25f, 2f));
+                    if (pressedGiftBox) yield break;
                 }
 
                 giftAnim.DORestartById("GiftAnimation");
@@ -809,7 +811,7 @@ public class Car : MonoBehaviour
     private void HandleParkingSpotEnter()
     {
         // During the merge step of the tutorial, only spot index 1 takes drops.
-        if(currParkingSpot.ParkingIndex != 1 && TutorialController.Instance.gameObject.activeSelf && TutorialController.Instance.TutStage == TutorialController.TutorialStage.Merge)
+        if(currCollisionObject.GetComponent<ParkingSpot>().ParkingIndex != 1 && TutorialController.Instance.gameObject.activeSelf && TutorialController.Instance.TutStage == TutorialController.TutorialStage.Merge)
         {
             InformationPopupController.Instance.ShowNotification("Please complete the tutorial");
             return;

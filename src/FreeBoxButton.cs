@@ -8,16 +8,23 @@ public class FreeBoxButton : MonoBehaviour
 {
     public bool freeBox = true;
     private Tween shopNotAnim;
+    private CoroutineHandle btnAnim;
     // Start is called before the first frame update
     void Start()
     {
         if(freeBox)
-            Timing.RunCoroutine(HyperBtnAnim());
+            btnAnim = Timing.RunCoroutine(HyperBtnAnim());
     }
 
     public void StopTween()
     {
         shopNotAnim.Kill();
+        Timing.KillCoroutines(btnAnim);
+    }
+
+    private void OnDestroy()
+    {
+        StopTween();
     }
 
     IEnumerator<float> HyperBtnAnim()

@@ -512,6 +512,8 @@ public class GameController : MonoBehaviour
         else
         {
             UpdateFreeAwadTime_0();
+            UpdateFreeAwadTime_1();
+            UpdateFreeAwadTime_2();
         }
 
         UpdateHypermodeButtonState();
@@ -660,11 +662,6 @@ public class GameController : MonoBehaviour
         }
         else
         {
-           if (VoodooTest.Instance == null)
-           {
-               GameAnalytics.NewDesignEvent("VideoReward:HypermodeExtension:Complete");
-           }
-        
             Ad.Instance.ShowRewardAd(CompletedHypermodeExtension,25, "double_reward_again");
         }
     }
@@ -677,6 +674,11 @@ public class GameController : MonoBehaviour
     {
         if (_success)
         {
+           if (VoodooTest.Instance == null)
+           {
+               GameAnalytics.NewDesignEvent("VideoReward:HypermodeExtension:Complete");
+           }
+
             if (CM_AdController.Instance.CanUseHyperMode)
             {
                 CM_AdController.Instance.CompletedHypermodeVideo(_success);
@@ -754,8 +756,11 @@ public class GameController : MonoBehaviour
         if (_freeCar)
         {
             newCarReference.GetComponent<DOTweenAnimation>().DORestartById("HighlightAfterFreeCarAd");
-            newCarReference.EnableGiftWrapping();
-            newCarReference.CanDrag = false;
+            if (_enableGift)
+            {
+                newCarReference.EnableGiftWrapping();
+                newCarReference.CanDrag = false;
+            }
         }
 
         if (!_viaShop)
@@ -863,8 +868,11 @@ public class GameController : MonoBehaviour
         if (_freeCar)
         {
             newCarReference.GetComponent<DOTweenAnimation>().DORestartById("HighlightAfterFreeCarAd");
-            newCarReference.EnableGiftWrapping();
-            newCarReference.CanDrag = false;
+            if (_enableGift)
+            {
+                newCarReference.EnableGiftWrapping();
+                newCarReference.CanDrag = false;
+            }
         }
 
         if (!_viaShop)

@@ -10,13 +10,19 @@ public class showHyperModeBUtton : MonoBehaviour
     public bool hyperMode = false;
     public bool showHyper = true;
     public float checkTime = 30;
+    private CoroutineHandle btnAnim;
     // Start is called before the first frame update
     void Start()
     {
         if (hyperMode)
-            Timing.RunCoroutine(HyperBtnAnim());
+            btnAnim = Timing.RunCoroutine(HyperBtnAnim());
 
         StartCoroutine(ShowHyperModeButton(checkTime));
+    }
+
+    private void OnDestroy()
+    {
+        Timing.KillCoroutines(btnAnim);
     }
 
     IEnumerator<float> HyperBtnAnim()

@@ -7,6 +7,7 @@ namespace MEC
 {
     public struct CoroutineHandle
     {
+        internal object co;
     }
 
     public static class Timing
@@ -33,8 +34,11 @@ namespace MEC
             {
                 running.Add(c);
             }
-            return new CoroutineHandle();
+            return new CoroutineHandle { co = c };
         }
+
+        /// <summary>Stops the coroutine of that handle; one already ended or never run is left alone.</summary>
+        public static void KillCoroutines(CoroutineHandle handle) => running.Remove(handle.co as Co);
 
         static bool Step(Co c)
         {
@@ -60,7 +64,7 @@ namespace MEC
             LocalTime += dt;
             foreach (var c in running.ToArray())
             {
-                if (!(c.resumeAt > LocalTime) && !Step(c))
+                if (running.Contains(c) && !(c.resumeAt > LocalTime) && !Step(c))
                 {
                     running.Remove(c);
                 }

@@ -50,13 +50,13 @@ public class AreaTests
         play.Do("click A2_MainButton", "wait 3");
         Assert.StartsWith("== A2_Main ==", play.Screen);
         Assert.Contains("Coins: 1.00K", play.Screen);
-        Assert.Contains("spots: 0:L0 wrapped 1:L0 wrapped 2:L0 wrapped 3:L0 wrapped\n", play.Screen);
+        Assert.Contains("spots: 0:L0 1:L0 2:L0 3:L0\n", play.Screen);
 
-        play.Do("wait 12", "drag 1 0", "wait 1", "click CloseUnlock", "click A1_MainButton", "wait 3");
+        play.Do("wait 1", "drag 0 1", "wait 1", "click CloseUnlock", "click A1_MainButton", "wait 3");
         Assert.StartsWith("== A1_Main ==", play.Screen);
-        Assert.Contains("spots: 0:L1 racing 1:-", play.Screen);
+        Assert.Contains("spots: 0:- 1:L1 racing 2:-", play.Screen);
         play.Do("click A2_MainButton", "wait 3");
-        Assert.Contains("spots: 0:L1 1:- 2:L0 3:L0\n", play.Screen);
+        Assert.Contains("spots: 0:- 1:L1 2:L0 3:L0\n", play.Screen);
     }
 
     [Fact]

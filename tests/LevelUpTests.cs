@@ -11,8 +11,8 @@ public class LevelUpTests
     public void FifthMergeRaisesTheLevelWithSpotTrackPlaceAndPopup()
     {
         using Play play = new Play();
-        play.PastTutorial().Do("wait 40", "click BuyButton", "click BuyButton", "wait 1", "drag 2 1", "wait 1",
-            "click BuyButton", "click BuyButton", "wait 1", "drag 3 2", "wait 1", "drag 2 1", "wait 1", "click CloseUnlock",
+        play.PastTutorial().Do("wait 40", "click BuyButton", "click BuyButton", "wait 1", "drag 2 0", "wait 1",
+            "click BuyButton", "click BuyButton", "wait 1", "drag 3 2", "wait 1", "drag 2 0", "wait 1", "click CloseUnlock",
             "click BuyButton", "click BuyButton", "wait 1");
         Assert.Contains("Level: 1\n", play.Screen);
         Assert.Contains("TrackCars: 1/3", play.Screen);
@@ -107,7 +107,7 @@ public class LevelUpTests
         bool? got = null;
         AdVedioCallBack.Instance.callbackFunction = _b => got = _b;
         AdVedioCallBack.Instance.handleResult("0");
-        Assert.Null(got);
+        Assert.False(got);
         AdVedioCallBack.Instance.handleResult("1");
         Assert.True(got);
     }

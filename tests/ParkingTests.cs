@@ -15,7 +15,7 @@ public class ParkingTests
         play.Do("click BuyButton", "wait 1");
         Assert.Contains("Coins: 678\n", play.Screen);
         Assert.Contains("CarPrice: 122\n", play.Screen);
-        Assert.Contains("spots: 0:L1 racing 1:L0 2:-", play.Screen);
+        Assert.Contains("spots: 0:L0 1:L1 racing 2:-", play.Screen);
 
         play.Do("click BuyButton", "click BuyButton", "wait 1", "click BuyButton");
         Assert.Contains("Notification: No more space", play.Screen);
@@ -33,13 +33,13 @@ public class ParkingTests
     public void MergeLeavesTheNextLevelInTheTargetSpotAndShowsANewLevel()
     {
         using Play play = new Play().PastTutorial();
-        play.Do("click BuyButton", "click BuyButton", "wait 1", "drag 2 1", "wait 1");
-        Assert.Contains("spots: 0:L1 racing 1:L1 2:-", play.Screen);
+        play.Do("click BuyButton", "click BuyButton", "wait 1", "drag 2 0", "wait 1");
+        Assert.Contains("spots: 0:L1 1:L1 racing 2:-", play.Screen);
         Assert.Contains("popups: \n", play.Screen);
         Assert.Equal(2, GameController.Instance.CurrExp);
 
-        play.Do("click BuyButton", "click BuyButton", "wait 1", "drag 3 2", "wait 1", "drag 2 1", "wait 1");
-        Assert.Contains("spots: 0:L1 racing 1:L2 2:- 3:-", play.Screen);
+        play.Do("click BuyButton", "click BuyButton", "wait 1", "drag 3 2", "wait 1", "drag 2 0", "wait 1");
+        Assert.Contains("spots: 0:L2 1:L1 racing 2:- 3:-", play.Screen);
         Assert.Contains("popups: UnlockPopup", play.Screen);
         Assert.Contains("UnlockedLevel: 3", play.Screen);
         Assert.Equal("iso L2", Engine.Objects.First(o => o.name == "UnlockedCar").GetComponent<Image>().sprite.name);
@@ -52,14 +52,14 @@ public class ParkingTests
     public void DragOntoAFreeSpotMovesAndOntoAnotherLevelSwaps()
     {
         using Play play = new Play().PastTutorial();
-        play.Do("click BuyButton", "click BuyButton", "wait 1", "drag 2 1", "wait 1", "click BuyButton", "wait 1");
-        Assert.Contains("spots: 0:L1 racing 1:L1 2:L0 3:-", play.Screen);
+        play.Do("click BuyButton", "click BuyButton", "wait 1", "drag 2 0", "wait 1", "click BuyButton", "wait 1");
+        Assert.Contains("spots: 0:L1 1:L1 racing 2:L0 3:-", play.Screen);
 
         play.Do("drag 2 3", "wait 1");
-        Assert.Contains("spots: 0:L1 racing 1:L1 2:- 3:L0", play.Screen);
+        Assert.Contains("spots: 0:L1 1:L1 racing 2:- 3:L0", play.Screen);
 
-        play.Do("drag 3 1", "wait 1");
-        Assert.Contains("spots: 0:L1 racing 1:L0 2:- 3:L1", play.Screen);
+        play.Do("drag 3 0", "wait 1");
+        Assert.Contains("spots: 0:L0 1:L1 racing 2:- 3:L1", play.Screen);
     }
 
     [Fact]
@@ -67,11 +67,11 @@ public class ParkingTests
     {
         using (Play play = new Play().PastTutorial())
         {
-            play.Do("click BuyButton", "click BuyButton", "wait 1", "drag 2 1", "wait 1");
+            play.Do("click BuyButton", "click BuyButton", "wait 1", "drag 2 0", "wait 1");
             Assert.Contains("Coins: 556\n", play.Screen);
-            play.Do("drag 1 sell", "wait 1");
+            play.Do("drag 0 sell", "wait 1");
             Assert.Contains("Coins: 706\n", play.Screen);
-            Assert.Contains("spots: 0:L1 racing 1:- 2:-", play.Screen);
+            Assert.Contains("spots: 0:- 1:L1 racing 2:-", play.Screen);
         }
 
         string[] messages = { "Can't sell your last Dargon", "不能卖掉你最后的龙", "不能賣掉妳最後的龍" };

@@ -38,10 +38,10 @@ public sealed class Play : IDisposable
         return Screen;
     }
 
-    /// <summary>Walks the tutorial: two cars, the merge in spot 0, that car onto the track.</summary>
+    /// <summary>Walks the tutorial: two cars, the merge in spot 1, that car onto the track.</summary>
     public Play PastTutorial()
     {
-        Do("click BuyButton", "click BuyButton", "wait 1", "drag 1 0", "wait 1", "click CloseUnlock", "drag 0 track", "wait 1");
+        Do("click BuyButton", "click BuyButton", "wait 1", "drag 0 1", "wait 1", "click CloseUnlock", "drag 1 track", "wait 1");
         return this;
     }
 

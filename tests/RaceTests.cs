@@ -11,8 +11,8 @@ public class RaceTests
         using Play play = new Play();
         play.PastTutorial();
         Assert.Contains("Coins: 793", play.Screen);
-        Assert.Contains("0:L1 racing 1:-", play.Screen);
-        Assert.Equal("Spot0", Engine.Objects.Single(o => o.name == "Racing" && o.activeSelf).transform.parent.name);
+        Assert.Contains("0:- 1:L1 racing", play.Screen);
+        Assert.Equal("Spot1", Engine.Objects.Single(o => o.name == "Racing" && o.activeSelf).transform.parent.name);
 
         for (int i = 0; i < 30 && !play.Screen.Contains("Reward: 100"); i++) play.Do("wait 0.5");
         Assert.Contains("Reward: 100", play.Do("wait 0.5"));
@@ -24,7 +24,7 @@ public class RaceTests
     public void FullTrackRefusesAnotherCarAndPaysTenPercentMore()
     {
         using Play play = new Play();
-        play.PastTutorial().Do("click BuyButton", "click BuyButton", "click BuyButton", "wait 1", "drag 1 track", "drag 2 track");
+        play.PastTutorial().Do("click BuyButton", "click BuyButton", "click BuyButton", "wait 1", "drag 0 track", "drag 2 track");
         Assert.Contains("TrackCars: 3/3", play.Screen);
 
         play.Do("drag 3 track", "wait 1");
@@ -42,7 +42,7 @@ public class RaceTests
         using Play play = new Play();
         Assert.Contains("PerSecond: 10.3", play.PastTutorial().Do("wait 3"));
 
-        Assert.Contains("PerSecond: 13.4", play.Do("tap 0"));
+        Assert.Contains("PerSecond: 13.4", play.Do("tap 1"));
         Assert.Equal(1, PlayerPrefs.GetInt("Stat_CarSpedUp"));
         Assert.Contains("PerSecond: 10.3", play.Do("wait 3"));
     }

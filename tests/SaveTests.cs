@@ -16,7 +16,7 @@ public class SaveTests
         play.Start();
         GameController gc = GameController.Instance;
         Assert.Contains(screen, play.Screen); // level, price, 5 spots with their cars, the racing one, 1/4 on the track, no popups
-        Assert.Contains("spots: 0:L1 racing 1:L0 2:- 3:- 4:-", play.Screen);
+        Assert.Contains("spots: 0:L0 1:L1 racing 2:- 3:- 4:-", play.Screen);
         Assert.InRange(Play.Coins(), coins, coins + 1);
         Assert.Equal(1, gc.CurrExp);
         Assert.True(gc.CheckCarUnlocked(1));

@@ -17,7 +17,7 @@ public class ShopTests
         double before = Play.Coins();
         play.Do("click ShopBuy1");
         Assert.Equal(before - 300, Play.Coins());
-        Assert.Contains("spots: 0:L1 racing 1:L1 2:-", play.Screen);
+        Assert.Contains("spots: 0:L1 1:L1 racing 2:-", play.Screen);
         Assert.Contains("ShopPrice1: 345", play.Screen); // 300 x 1.15
 
         // 24.30K is out of reach: the free offer, and the shop closes after the free car.

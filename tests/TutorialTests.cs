@@ -11,16 +11,16 @@ public class TutorialTests
         play.Do("click BuyButton", "click BuyButton", "wait 1");
         Assert.Contains("Tutorial: Merge", play.Screen);
 
-        play.Do("drag 1 0", "wait 1", "click CloseUnlock");
+        play.Do("drag 0 1", "wait 1", "click CloseUnlock");
         Assert.Contains("Tutorial: Race", play.Screen);
-        Assert.Contains("spots: 0:L1 1:-", play.Screen);
+        Assert.Contains("spots: 0:- 1:L1", play.Screen);
         play.Do("quit");
         play.Start();
         Assert.Contains("Tutorial: Race", play.Screen);
 
-        play.Do("drag 0 track", "wait 1");
+        play.Do("drag 1 track", "wait 1");
         Assert.DoesNotContain("Tutorial:", play.Screen);
-        Assert.Contains("spots: 0:L1 racing", play.Screen);
+        Assert.Contains("spots: 0:- 1:L1 racing", play.Screen);
         Assert.Equal(1, GameController.Instance.WatchedTutorial);
 
         play.Do("quit");
@@ -33,7 +33,7 @@ public class TutorialTests
     public void StepsOutOfTurnAreRefused()
     {
         using Play play = new Play();
-        play.Do("click BuyButton", "click BuyButton", "wait 1", "drag 0 1");
+        play.Do("click BuyButton", "click BuyButton", "wait 1", "drag 1 0");
         Assert.Contains("Notification: Please complete the tutorial", play.Screen);
         Assert.Contains("spots: 0:L0 1:L0 2:-", play.Screen);
 
@@ -42,9 +42,9 @@ public class TutorialTests
         Assert.Contains("spots: 0:L0 1:L0 2:-", play.Screen);
         Assert.Contains("Tutorial: Merge", play.Screen);
 
-        play.Do("drag 1 0", "wait 1", "click CloseUnlock", "drag 0 2", "click BuyButton");
+        play.Do("drag 0 1", "wait 1", "click CloseUnlock", "drag 1 2", "click BuyButton");
         Assert.Contains("Notification: Please complete the tutorial", play.Screen);
-        Assert.Contains("spots: 0:L1 1:- 2:- 3:-", play.Screen);
+        Assert.Contains("spots: 0:- 1:L1 2:- 3:-", play.Screen);
         Assert.Contains("Tutorial: Race", play.Screen);
     }
 }
