@@ -794,12 +794,7 @@ public class GameController : MonoBehaviour
 
         if (!_freeCar)
         {
-            // These lists point to carsBought itself, so this increments carsBought for that level
-            // in place.
-            List<int> p = new List<int>();
-            var t = carsBought;
-            p = t;
-            t[_carLevel] = p[_carLevel] + 1;
+            carsBought[_carLevel]++;
 
             CarsOwned++;
             // A paid purchase resets the discount for that level, so the next one is full price
@@ -821,10 +816,10 @@ public class GameController : MonoBehaviour
         }
         // Random yaw between 150 and 210 degrees; it is kept in makerRota so it is saved and
         // restored by SpawnNewCarFromLoad.
-        float t1 = UnityEngine.Random.Range(150f,210f);
+        float yaw = UnityEngine.Random.Range(150f,210f);
         newCarObject.transform.rotation =
-            Quaternion.Euler(new Vector3(20, t1, 0));
-        newCarReference.makerRota = new Vector3(20, t1, 0);
+            Quaternion.Euler(new Vector3(20, yaw, 0));
+        newCarReference.makerRota = new Vector3(20, yaw, 0);
         return newCarReference;
     }
     
@@ -905,10 +900,7 @@ public class GameController : MonoBehaviour
 
         if (!_freeCar)
         {
-            List<int> p = new List<int>();
-            var t = carsBought;
-            p = t;
-            t[_carLevel] = p[_carLevel] + 1;
+            carsBought[_carLevel]++;
 
             CarsOwned++;
             carDiscountCounter[_carLevel] = 0;
@@ -918,10 +910,10 @@ public class GameController : MonoBehaviour
         {
             CarsOwned++;
         }
-        float t1 = UnityEngine.Random.Range(150f,210f);
+        float yaw = UnityEngine.Random.Range(150f,210f);
         newCarObject.transform.rotation =
-            Quaternion.Euler(new Vector3(20, t1, 0));
-        newCarReference.makerRota = new Vector3(20, t1, 0);
+            Quaternion.Euler(new Vector3(20, yaw, 0));
+        newCarReference.makerRota = new Vector3(20, yaw, 0);
         return newCarReference;
     }
 
@@ -1351,20 +1343,20 @@ public class GameController : MonoBehaviour
     public void OnClickEveryWard_0(int id)
     {
         //免费广告
-        int oldCurrency = CurrLevel * (GetHighestCarLevel() + 1) * 10000;
-        FreeCoinPopup.Instance.ShowFreeCoin(oldCurrency, id);
+        int rewardCurrency = CurrLevel * (GetHighestCarLevel() + 1) * 10000;
+        FreeCoinPopup.Instance.ShowFreeCoin(rewardCurrency, id);
     }
 
     public void OnClickEveryWard_1(int id)
     {
-        int oldCurrency = CurrLevel * (GetHighestCarLevel() + 1) * 30000;
-        FreeCoinPopup.Instance.ShowFreeCoin(oldCurrency, id);
+        int rewardCurrency = CurrLevel * (GetHighestCarLevel() + 1) * 30000;
+        FreeCoinPopup.Instance.ShowFreeCoin(rewardCurrency, id);
     }
 
     public void OnClickEveryWard_2(int id)
     {
-        int oldCurrency = CurrLevel * (GetHighestCarLevel() + 1) * 50000;
-        FreeCoinPopup.Instance.ShowFreeCoin(oldCurrency, id);
+        int rewardCurrency = CurrLevel * (GetHighestCarLevel() + 1) * 50000;
+        FreeCoinPopup.Instance.ShowFreeCoin(rewardCurrency, id);
     }
 
     #region 倒计时
@@ -1380,8 +1372,6 @@ public class GameController : MonoBehaviour
             return;
         }
 
-        int minutes = Mathf.FloorToInt(currentTimer_0 / 60F);
-        int seconds = Mathf.FloorToInt(currentTimer_0 - minutes * 60);
         if (currentTimer_0 > 0)
         {
             currentTimer_0 -= Time.deltaTime; // 没到设定时间则继续减少 
@@ -1402,8 +1392,6 @@ public class GameController : MonoBehaviour
             return;
         }
 
-        int minutes = Mathf.FloorToInt(currentTimer_1 / 60F);
-        int seconds = Mathf.FloorToInt(currentTimer_1 - minutes * 60);
         if (currentTimer_1 > 0)
         {
             currentTimer_1 -= Time.deltaTime; // 没到设定时间则继续减少 
@@ -1423,8 +1411,6 @@ public class GameController : MonoBehaviour
             return;
         }
 
-        int minutes = Mathf.FloorToInt(currentTimer_2 / 60F);
-        int seconds = Mathf.FloorToInt(currentTimer_2 - minutes * 60);
         if (currentTimer_2 > 0)
         {
             currentTimer_2 -= Time.deltaTime; // 没到设定时间则继续减少 
