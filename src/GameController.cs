@@ -470,10 +470,7 @@ public class GameController : MonoBehaviour
         levelUPImage.fillAmount = Mathf.Clamp(levelUPImage.fillAmount, 0, 1);
 
         // Only enables the buy button once the player can afford it; it is never disabled here.
-        if (currCurrency + currencyToAdd < CarPrice)
-        {
-        }
-        else if (currCurrency + currencyToAdd > CarPrice)
+        if (currCurrency + currencyToAdd > CarPrice)
         {
             if (!buyButton.GetComponent<Button>().interactable)
             {
@@ -506,10 +503,7 @@ public class GameController : MonoBehaviour
         }
 
         // Reward timers only run after the tutorial and from level 3 onward.
-        if (TutorialController.Instance.gameObject.activeSelf || !(CurrLevel >= 3))
-        {
-        }
-        else
+        if (!TutorialController.Instance.gameObject.activeSelf && CurrLevel >= 3)
         {
             UpdateFreeAwadTime_0();
             UpdateFreeAwadTime_1();
