@@ -713,8 +713,8 @@ public class Car : MonoBehaviour
 
                     VibrationController.Vibrate(VibrationController.VibrationType.Light);
 
-                    GameObject robj = ObjectPoolManager.Instance.SpawnObject(expParticlesPrefab.gameObject);
-                    robj.transform.position = transform.position;
+                    GameObject expParticles = ObjectPoolManager.Instance.SpawnObject(expParticlesPrefab.gameObject);
+                    expParticles.transform.position = transform.position;
 
                     _carToMerge.wasRacing = false;
                     Destroy(_carToMerge.gameObject);
@@ -783,13 +783,13 @@ public class Car : MonoBehaviour
         AudioController.Play("sfx_button");
         // The old spot is kept so that both cars can be released before either one claims its new
         // spot.
-        ParkingSpot _temp = currParkingSpot;
+        ParkingSpot _previousSpot = currParkingSpot;
 
         currParkingSpot.Release(this);
         currParkingSpot = _carToSwitch.currParkingSpot;
 
         _carToSwitch.currParkingSpot.Release(_carToSwitch);
-        _carToSwitch.CurrParkingSpot = _temp;
+        _carToSwitch.CurrParkingSpot = _previousSpot;
 
         currParkingSpot.Claim(this);
         _carToSwitch.CurrParkingSpot.Claim(_carToSwitch);
@@ -835,9 +835,9 @@ public class Car : MonoBehaviour
         }
     }
 
-    private void HandleTakenSpot(ParkingSpot _temp)
+    private void HandleTakenSpot(ParkingSpot _spot)
     {
-        if (_temp.CurrCar.isRacing || isRacing || _temp.CurrCar.IsMerging)
+        if (_spot.CurrCar.isRacing || isRacing || _spot.CurrCar.IsMerging)
         {
             currentDragModel.GetComponent<Animator>().SetBool("Selecet", false);
             return;
@@ -865,7 +865,7 @@ public class Car : MonoBehaviour
         }
     }
 
-    private void HandleEmptySpot(ParkingSpot _temp)
+    private void HandleEmptySpot(ParkingSpot _spot)
     {
         if(TutorialController.Instance.gameObject.activeSelf && TutorialController.Instance.tutStage != TutorialController.TutorialStage.Free)
         {
@@ -892,10 +892,10 @@ public class Car : MonoBehaviour
             currParkingSpot.Release(this);
         }
         
-        _temp.Claim(this);
-        currParkingSpot = _temp;
+        _spot.Claim(this);
+        currParkingSpot = _spot;
 
-        targetPos = _temp.transform.position + Vector3.forward * -0.1f + Vector3.up * 0.1f;
+        targetPos = _spot.transform.position + Vector3.forward * -0.1f + Vector3.up * 0.1f;
     }
 
     public void HandleRaceStart(bool _fromLoad = false)
@@ -1005,8 +1005,7 @@ public class Car : MonoBehaviour
 
         if (collision.gameObject.tag == "ParkingSpot")
         {
-            ParkingSpot _temp = collision.GetComponent<ParkingSpot>();
-            _temp.ShowHoverSprite();
+            collision.GetComponent<ParkingSpot>().ShowHoverSprite();
         }
     }
 
