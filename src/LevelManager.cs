@@ -463,7 +463,6 @@ public class LevelManager : MonoBehaviour
 	/// <returns></returns>
 	IEnumerator EnableIndicatorAfterTime(float waitTime, int id)
 	{
-		var before = UnbiasedTime.Instance.Now();
 		// Realtime wait, so time scale changes do not stretch the timer.
 		yield return new WaitForSecondsRealtime(waitTime);
 		levelSettings[id].hasBeenClicked = false;

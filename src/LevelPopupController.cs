@@ -68,7 +68,7 @@ public class LevelPopupController : MonoBehaviour
 		{
 			// Reward is twice the shop price of the car the buy button offers: four levels below the
 			// highest unlocked one, or level 0.
-			Alrenix.CarMerger.Value currencyToGive = (Alrenix.CarMerger.Value)2.0 * GameController.Instance.GetShopCarPrice(Mathf.Max(GameController.Instance.HighestCarLevelUnlock - 4, 0));
+			Alrenix.CarMerger.Value currencyToGive = 2.0 * GameController.Instance.GetShopCarPrice(Mathf.Max(GameController.Instance.HighestCarLevelUnlock - 4, 0));
 			currencyValue.text = currencyToGive.ValueString;
 			GameController.Instance.CurrencyToAdd += currencyToGive;
 		}
