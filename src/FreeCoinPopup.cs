@@ -1,4 +1,5 @@
 using Alrenix.CarMerger;
+using Alrenix.ComboPool.Ads;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -119,10 +120,16 @@ public class FreeCoinPopup : MonoBehaviour
             AudioController.Play("sfx_open_gift");
             HideFreeCoin();
         }
+        else
+        {
+            Ad.Instance.ShowRewardAd(AddCoin, 26, "free_getCoin_MainScene");
+        }
     }
 
     private void AddCoin(bool a)
     {
+        if (!a)
+            return;
         GameController.Instance.CurrencyToAdd += (CurrCurrency);
         GameController.Instance.currentID = rewardID;
         AudioController.Play("sfx_open_gift");

@@ -75,6 +75,9 @@ public class RewardTests
         Assert.DoesNotContain("RewardButton2", play.Screen);
         Assert.Contains("RewardButton2", play.Do("wait 60"));
         Assert.Contains("FreeCoins: 300.00K", play.Do("click RewardButton2")); // level 3 x 2 x 50000
+        before = Play.Coins();
+        Assert.DoesNotContain("RewardButton2", play.Do("click CollectButton")); // after its ad
+        Assert.Equal(before + 300000, Play.Coins());
     }
 
     [Fact]
